@@ -37,6 +37,9 @@ public class GoogleAds : MonoBehaviour {
 
 		GameController.OnGameHome += OnGameHome;
 		GameController.OnGameStart += OnGameStart;
+		GameController.OnGameContinue += OnGameContinue;
+		GameController.OnGameContinueCoin += OnGameContinueCoin;
+		GameController.OnGameContinueVideo += OnGameContinueVideo;
 		GameController.OnGameShop += OnGameShop;
 		GameController.OnGameHelp += OnGameHelp;
 		GameController.OnGameResult += OnGameResult;
@@ -49,6 +52,7 @@ public class GoogleAds : MonoBehaviour {
 
 		GameController.OnGameHome -= OnGameHome;
 		GameController.OnGameStart -= OnGameStart;
+		GameController.OnGameContinue -= OnGameContinue;
 		GameController.OnGameContinueCoin -= OnGameContinueCoin;
 		GameController.OnGameContinueVideo -= OnGameContinueVideo;
 		GameController.OnGameShop -= OnGameShop;
