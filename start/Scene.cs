@@ -36,10 +36,10 @@ public static class Scene
 		levelItem.tag = "LevelItem";
 		LevelItem item = levelItem.AddComponent<LevelItem>();
 		item.powerup = Trigger(levelItem, "powerup", 9, 1, typeof(Renderer), typeof(PowerupItem));
-		item.bottomSpike1 = Trigger(levelItem, "bottomSpike1", -499, 1002, typeof(Spike));
-		item.bottomSpike2 = Trigger(levelItem, "bottomSpike2", -498, 1004, typeof(Spike));
-		item.topSpike1 = Trigger(levelItem, "topSpike1", 516, 1000, typeof(Spike));
-		item.topSpike2 = Trigger(levelItem, "topSpike2", 515, 1002, typeof(Spike));
+		item.bottomSpike1 = Trigger(levelItem, "bottomSpike1", -4999, 10002, typeof(Spike));
+		item.bottomSpike2 = Trigger(levelItem, "bottomSpike2", -4998, 10004, typeof(Spike));
+		item.topSpike1 = Trigger(levelItem, "topSpike1", 5016, 10000, typeof(Spike));
+		item.topSpike2 = Trigger(levelItem, "topSpike2", 5014, 10000, typeof(Spike));
 		GameObject effect = Prefab("powerupEffect", typeof(ParticleSystem), typeof(PowerupEffect));
 		GameObject text = Prefab("powerupText", typeof(TextMesh), typeof(PowerupText));
 

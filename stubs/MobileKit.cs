@@ -1,6 +1,6 @@
 // Stand-in for the mobile ads, billing and game-services kit the scripts call. No store, ad network
 // or game service is reached: each call prints what it would do. Billing never answers paid; only a
-// test's own MarkPaidForTest call records a product as paid.
+// test's own SetPaidForTest call records a product as paid.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -78,11 +78,15 @@ public class UM_InAppPurchaseManager : SA_Singleton<UM_InAppPurchaseManager>
 	}
 
 	/// <summary>
-	/// For tests only: records the product as paid, as a store would after a real purchase.
+	/// For tests only: records the product as paid or not, as a store would after a real purchase
+	/// or a refund.
 	/// </summary>
-	public void MarkPaidForTest(string productId)
+	public void SetPaidForTest(string productId, bool isPaid)
 	{
-		paid.Add(productId);
+		if (isPaid)
+			paid.Add(productId);
+		else
+			paid.Remove(productId);
 	}
 }
 
