@@ -209,7 +209,7 @@ public class GameData {
 			bonusData.type = BONUS_NONE;
 			bonusData.powerup1 = 0;
 			bonusData.powerup2 = 0;
-			bonusData.powerup2 = 0;
+			bonusData.powerup3 = 0;
 			bonusData.endTime = string.Empty;
 		}
 

@@ -58,7 +58,9 @@ public static class Scene
 		Panel<ContinuePanel>(canvas).unityAds = unityAds;
 		Panel<ResultPanel>(canvas);
 		Panel<ShopPanel>(canvas, typeof(AudioSource));
-		Panel<HelpPanel>(canvas);
+		// The restore label sits on its button, so it hides with it off iOS.
+		HelpPanel help = Panel<HelpPanel>(canvas);
+		help.restoreText.transform.parent = help.restoreButton.transform;
 		BonusPanel bonus = Panel<BonusPanel>(canvas, typeof(AudioSource));
 		bonus.powerup1 = Node(bonus.gameObject, "powerup1", typeof(RectTransform), typeof(Image));
 		bonus.powerup2 = Node(bonus.gameObject, "powerup2", typeof(RectTransform), typeof(Image));

@@ -18,7 +18,9 @@ public abstract class GameTest : IDisposable
 
 	static GameTest()
 	{
-		Environment.SetEnvironmentVariable("PLAYERPREFS", Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId + ".txt"));
+		string prefs = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId + ".txt");
+		Environment.SetEnvironmentVariable("PLAYERPREFS", prefs);
+		AppDomain.CurrentDomain.ProcessExit += (sender, e) => File.Delete(prefs);
 	}
 
 	/// <summary>

@@ -51,7 +51,7 @@ public class RuleTests : GameTest
 	}
 
 	[Fact]
-	public void AnExpiredBonusTimerMakesANewBonusAndEachClaimIsCounted()
+	public void AnExpiredBonusTimerMakesANewBonusEachClaimIsCountedAndNoneReadsEmpty()
 	{
 		PlayerPrefs.SetString("bonus_end_time", DateTime.Now.AddSeconds(-1).ToString());
 		Assert.True(GameData.Instance.CheckNewBonus());
@@ -64,6 +64,9 @@ public class RuleTests : GameTest
 		GameController.BonusClaim();
 		Assert.True(GameData.Instance.isBonusClaimed());
 		Assert.Equal(claims + 1, PlayerPrefs.GetInt("bonus_claimed_number"));
+		PlayerPrefs.DeleteAll();
+		bonus = GameData.Instance.GetBonusData();
+		Assert.Equal((GameData.BONUS_NONE, 0, 0, 0), (bonus.type, bonus.powerup1, bonus.powerup2, bonus.powerup3));
 	}
 
 	[Fact]
