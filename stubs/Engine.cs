@@ -157,8 +157,8 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>() where T : class
 		{
 			T found = GetComponent<T>();
-			for (int i = 0; found == null && i < transform.childCount; i++)
-				found = transform.GetChild(i).gameObject.GetComponentInChildren<T>();
+			for (int i = 0; found == null && i < transform.children.Count; i++)
+				found = transform.children[i].gameObject.GetComponentInChildren<T>();
 			return found;
 		}
 
@@ -209,11 +209,6 @@ namespace UnityEngine
 		public T GetComponent<T>() where T : class
 		{
 			return owner.GetComponent<T>();
-		}
-
-		public void SendMessage(string methodName)
-		{
-			owner.SendMessage(methodName);
 		}
 
 		/// <summary>
@@ -274,17 +269,10 @@ namespace UnityEngine
 			}
 		}
 
-		public int childCount { get { return children.Count; } }
-
-		public Transform GetChild(int index)
-		{
-			return children[index];
-		}
-
 		/// <summary>
 		/// Finds a descendant by a path of names such as "buttonPanel/shopButton".
 		/// </summary>
-		public Transform Find(string path)
+		internal Transform Find(string path)
 		{
 			Transform found = this;
 			foreach (string name in path.Split('/')) {

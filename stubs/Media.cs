@@ -32,18 +32,17 @@ namespace UnityEngine
 		}
 	}
 
+	/// <summary>
+	/// Nothing is drawn, so there are no particles to start or stop.
+	/// </summary>
 	public class ParticleSystem : Component
 	{
-		public bool isPlaying { get; private set; }
-
 		public void Play()
 		{
-			isPlaying = true;
 		}
 
 		public void Stop()
 		{
-			isPlaying = false;
 		}
 	}
 

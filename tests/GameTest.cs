@@ -80,6 +80,17 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>
+	/// Flies a run past a score of 12 into a spike and waits for the continue offer to slide in.
+	/// </summary>
+	protected static void ReachTheContinueOffer()
+	{
+		Start();
+		Fly(7);
+		Crash();
+		Engine.Run(1);
+	}
+
+	/// <summary>
 	/// Adds power-ups so that each count is at least the given number.
 	/// </summary>
 	protected static void TopUp(int least)

@@ -125,11 +125,8 @@ public class JobTests : GameTest
 	{
 		Load();
 		TopUp(30);
-		Start();
-		Fly(7);
-		Crash();
+		ReachTheContinueOffer();
 		int score = int.Parse(TextAt("GamePanel/scoreText"));
-		Engine.Run(1);
 		Assert.True(score > 12);
 		Assert.True(Shown("ContinuePanel"));
 		Assert.EndsWith("banner show\n", output.ToString());
@@ -150,10 +147,7 @@ public class JobTests : GameTest
 	{
 		Load();
 		TopUp(30);
-		Start();
-		Fly(7);
-		Crash();
-		Engine.Run(1);
+		ReachTheContinueOffer();
 		Click("ContinuePanel/videoButton");
 		Fly(0.5f);
 		Assert.Contains("ad rewardedVideo", output.ToString());

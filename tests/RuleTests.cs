@@ -86,10 +86,7 @@ public class RuleTests : GameTest
 		int p3 = GameData.Instance.GetPowerup3();
 		GameController.PowerupScore(0, 0, -p3);
 		try {
-			Start();
-			Fly(7);
-			Crash();
-			Engine.Run(1);
+			ReachTheContinueOffer();
 			Assert.True(Shown("ContinuePanel"));
 			Assert.Equal(-1000, ((RectTransform)Engine.Find("ContinuePanel/coinPanel").transform).anchoredPosition.y);
 			Assert.Equal(-135, ((RectTransform)Engine.Find("ContinuePanel/videoPanel").transform).anchoredPosition.y);
@@ -103,10 +100,7 @@ public class RuleTests : GameTest
 	{
 		Load();
 		TopUp(30);
-		Start();
-		Fly(7);
-		Crash();
-		Engine.Run(1);
+		ReachTheContinueOffer();
 		UnityEngine.Advertisements.Advertisement.result = UnityEngine.Advertisements.ShowResult.Skipped;
 		Click("ContinuePanel/videoButton");
 		Engine.Run(1);
