@@ -76,7 +76,7 @@ namespace UnityEngine
 		{
 			var bodies = new List<BoxCollider>();
 			var triggers = new List<BoxCollider>();
-			foreach (GameObject obj in Engine.Objects) {
+			foreach (GameObject obj in Engine.objects) {
 				if (!obj.activeInHierarchy)
 					continue;
 				var body = obj.GetComponent<Rigidbody>();
