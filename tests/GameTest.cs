@@ -45,6 +45,8 @@ public abstract class GameTest : IDisposable
 
 	protected static GameObject Ball { get { return GameObject.FindGameObjectWithTag("Ball"); } }
 
+	protected static Vector3 Velocity { get { return Ball.GetComponent<Rigidbody>().velocity; } }
+
 	protected static string TextAt(string path)
 	{
 		return Engine.Find(path).GetComponent<Text>().text;
@@ -73,7 +75,7 @@ public abstract class GameTest : IDisposable
 	protected static void Fly(float seconds)
 	{
 		for (int i = 0; i < seconds * 60; i++) {
-			if (Ball.transform.position.y < 8 && Ball.GetComponent<Rigidbody>().velocity.y < 0)
+			if (Ball.transform.position.y < 8 && Velocity.y < 0)
 				Engine.Tap();
 			Engine.Frame();
 		}
@@ -104,7 +106,7 @@ public abstract class GameTest : IDisposable
 	/// </summary>
 	protected static void Crash()
 	{
-		for (int i = 0; i < 600 && Ball.GetComponent<Rigidbody>().velocity.z != 0; i++)
+		for (int i = 0; i < 600 && Velocity.z != 0; i++)
 			Engine.Frame();
 	}
 }

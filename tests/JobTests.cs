@@ -47,10 +47,10 @@ public class JobTests : GameTest
 		Load();
 		Start();
 		Engine.Run(0.2f);
-		float before = Ball.GetComponent<Rigidbody>().velocity.y;
+		float before = Velocity.y;
 		Engine.Tap();
 		Engine.Run(0.1f);
-		Assert.True(Ball.GetComponent<Rigidbody>().velocity.y > before + 4);
+		Assert.True(Velocity.y > before + 4);
 		Assert.Contains("sound hit", output.ToString());
 	}
 
@@ -91,7 +91,7 @@ public class JobTests : GameTest
 		float length = 3 + GameData.Instance.GetCurrentTimeLevelData().factor;
 		Engine.Run(length - 0.3f);
 		Assert.True(Ball.GetComponent<Ball>().IsPowerStateOn());
-		Assert.NotEqual(0, Ball.GetComponent<Rigidbody>().velocity.z);
+		Assert.NotEqual(0, Velocity.z);
 		Crash();
 		Assert.False(Ball.GetComponent<Ball>().IsPowerStateOn());
 		Assert.Equal(before + 1, GameData.Instance.GetPowerup1());
@@ -151,7 +151,7 @@ public class JobTests : GameTest
 		Click("ContinuePanel/videoButton");
 		Fly(0.5f);
 		Assert.Contains("ad rewardedVideo", output.ToString());
-		Assert.NotEqual(0, Ball.GetComponent<Rigidbody>().velocity.z);
+		Assert.NotEqual(0, Velocity.z);
 		Assert.False(Shown("ContinuePanel") || Shown("ResultPanel"));
 	}
 

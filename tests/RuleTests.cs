@@ -105,7 +105,7 @@ public class RuleTests : GameTest
 		Click("ContinuePanel/videoButton");
 		Engine.Run(1);
 		Assert.True(Shown("ResultPanel"));
-		Assert.Equal(0, Ball.GetComponent<Rigidbody>().velocity.z);
+		Assert.Equal(0, Velocity.z);
 	}
 
 	[Fact]
@@ -150,7 +150,7 @@ public class RuleTests : GameTest
 		else
 			GameController.Powerup3();
 		Engine.Run(0.1f);
-		Assert.Equal(12 * GameData.Instance.GetCurrentSpeedLevelData().factor * factor, Ball.GetComponent<Rigidbody>().velocity.z, 3);
+		Assert.Equal(12 * GameData.Instance.GetCurrentSpeedLevelData().factor * factor, Velocity.z, 3);
 	}
 
 	[Fact]
@@ -161,7 +161,7 @@ public class RuleTests : GameTest
 		GameController.Powerup1();
 		Engine.Run(2);
 		Assert.True(Ball.transform.position.y < 0);
-		Assert.NotEqual(0, Ball.GetComponent<Rigidbody>().velocity.z);
+		Assert.NotEqual(0, Velocity.z);
 		Assert.False(Shown("ResultPanel"));
 	}
 
