@@ -105,6 +105,7 @@ public class Ball : MonoBehaviour
 				if (powerupTime >= powerupDuration) {
 					powerupTime = 0;
 					ballSpeed = speedFactor;
+					jumpFactor = 120;
 					// Cancel first so a powerup colour tween still running cannot override the
 					// return to ballColor.
 					LeanTween.cancel (gameObject);

@@ -154,6 +154,27 @@ public class RuleTests : GameTest
 	}
 
 	[Fact]
+	public void ATapPushesAsHardAgainOnceSlowEnds()
+	{
+		Load();
+		Start();
+		float normal = TapPush();
+		GameController.Powerup3();
+		for (int i = 0; i < 600 && Ball.GetComponent<Ball>().IsPowerStateOn(); i++)
+			Fly(1 / 60f);
+		Assert.False(Ball.GetComponent<Ball>().IsPowerStateOn());
+		Assert.Equal(normal, TapPush(), 3);
+	}
+
+	private static float TapPush()
+	{
+		float before = Velocity.y;
+		Engine.Tap();
+		Engine.Run(0.1f);
+		return Velocity.y - before;
+	}
+
+	[Fact]
 	public void AnInvincibleBallFliesThroughSpikes()
 	{
 		Load();
