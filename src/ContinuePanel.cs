@@ -102,8 +102,8 @@ public class ContinuePanel : MonoBehaviour
 
     private void OnGameHome()
     {
-        // Skipped while a slide is running so the out tween can finish and hide the panel itself.
-        if (gameObject.activeSelf && !isTransition)
+        // Hidden even while a slide runs: nothing else hides it during the delayed slide-in.
+        if (gameObject.activeSelf)
         {
             gameObject.SetActive(false);
         }

@@ -25,6 +25,9 @@ public class FPSCounter : MonoBehaviour
 
 	void Update()
 	{
+		// While paused (timeScale 0) no time passes and timeScale / deltaTime would be 0 / 0.
+		if (Time.deltaTime == 0)
+			return;
 		timeleft -= Time.deltaTime;
 		// Each frame's rate is averaged, not the total frame count divided by time. Example:
 		// frames lasting 0.01 s and 0.03 s give (100+33.3)/2 = 66.7 FPS.

@@ -101,12 +101,12 @@ public class GamePanel : MonoBehaviour
             gameObject.SetActive(true);
         }
         state = State.IDLE;
-        int p1 = GameData.Instance.GetPowerup1();
-        int p2 = GameData.Instance.GetPowerup2();
-        int p3 = GameData.Instance.GetPowerup3();
         // Best score and collected powerups are saved before deciding whether to offer a continue.
         GameController.BestScore(score);
         GameController.PowerupScore(powerup1, powerup2, powerup3);
+        int p1 = GameData.Instance.GetPowerup1();
+        int p2 = GameData.Instance.GetPowerup2();
+        int p3 = GameData.Instance.GetPowerup3();
         // Only one continue per run: a run that was already continued goes straight to the result.
         if (isContinued)
         {

@@ -47,8 +47,13 @@ public class GoogleAds : MonoBehaviour {
 	
 	void OnDestroy() {
 
-		if(GameData.Instance.GetIAP (GameData.REMOVE_AD_ID))
+		// banner is null only when Awake returned early and subscribed nothing.
+		if(banner == null)
 			return;
+
+		GoogleMobileAd.OnInterstitialLoaded -= OnInterstisialsLoaded;
+		GoogleMobileAd.OnInterstitialOpened -= OnInterstisialsOpen;
+		GoogleMobileAd.OnInterstitialClosed -= OnInterstitialClosed;
 
 		GameController.OnGameHome -= OnGameHome;
 		GameController.OnGameStart -= OnGameStart;

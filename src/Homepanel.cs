@@ -307,8 +307,9 @@ public class HomePanel : MonoBehaviour
 		}
 		else
 		{
-			// The handler removes itself in OnPlayerConnected. Repeated taps before a connection
-			// adds it more than once, and each copy submits the score and opens the board.
+			// The handler removes itself in OnPlayerConnected. It is removed first too, so repeated
+			// taps before a connection leave one copy that submits the score and opens the board.
+			UM_GameServiceManager.OnPlayerConnected -= OnPlayerConnected;
 			UM_GameServiceManager.OnPlayerConnected += OnPlayerConnected;
 			SA_Singleton<UM_GameServiceManager>.Instance.Connect();
 		}
