@@ -70,6 +70,17 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>
+	/// Taps once and returns how much faster the ball rises 0.1 s later.
+	/// </summary>
+	protected static float TapPush()
+	{
+		float before = Velocity.y;
+		Engine.Tap();
+		Engine.Run(0.1f);
+		return Velocity.y - before;
+	}
+
+	/// <summary>
 	/// Taps whenever the ball sinks below the middle of the gap, for the given seconds.
 	/// </summary>
 	protected static void Fly(float seconds)

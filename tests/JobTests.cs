@@ -47,10 +47,7 @@ public class JobTests : GameTest
 		Load();
 		Start();
 		Engine.Run(0.2f);
-		float before = Velocity.y;
-		Engine.Tap();
-		Engine.Run(0.1f);
-		Assert.True(Velocity.y > before + 4);
+		Assert.True(TapPush() > 4);
 		Assert.Contains("sound hit", output.ToString());
 	}
 

@@ -166,14 +166,6 @@ public class RuleTests : GameTest
 		Assert.Equal(normal, TapPush(), 3);
 	}
 
-	private static float TapPush()
-	{
-		float before = Velocity.y;
-		Engine.Tap();
-		Engine.Run(0.1f);
-		return Velocity.y - before;
-	}
-
 	[Fact]
 	public void AnInvincibleBallFliesThroughSpikes()
 	{
