@@ -18,19 +18,18 @@ public class LevelGenerator : MonoBehaviour
 
 	void Awake()
 	{
-		// Every prefab goes to CreatePool under the same key "level_item", each with 30 slots.
+		// Every prefab goes to CreatePool under the same key, LevelItem.Type, each with 30 slots.
 		for (int i = 0; i < levelItems.Length; i++) {
-			GameObject go = (GameObject)levelItems [i];
-			ObjectPool objectPool = new ObjectPool (go, maxLevelItems, delegate(GameObject obj) {
+			ObjectPool objectPool = new ObjectPool (levelItems [i], maxLevelItems, delegate(GameObject obj) {
 			});
-			ObjectPoolManager.Instance.CreatePool ("level_item", objectPool);
+			ObjectPoolManager.Instance.CreatePool (LevelItem.Type, objectPool);
 		}
 
 		ObjectPool effectPool = new ObjectPool (effect, 6, delegate(GameObject obj) {});
-		ObjectPoolManager.Instance.CreatePool ("powerup_effect", effectPool);
+		ObjectPoolManager.Instance.CreatePool (PowerupEffect.Type, effectPool);
 
 		ObjectPool textPool = new ObjectPool (text, 1, delegate(GameObject obj) {});		
-		ObjectPoolManager.Instance.CreatePool ("powerup_text", textPool);
+		ObjectPoolManager.Instance.CreatePool (PowerupText.Type, textPool);
 
 		GameController.OnGameHome += OnGameHome;
 		GameController.OnGameStart += OnGameStart;
@@ -87,8 +86,7 @@ public class LevelGenerator : MonoBehaviour
 			prevLevelItemPos.Set (-1.5f, 0, -15);
 			currLevelItems = GameObject.FindGameObjectsWithTag ("LevelItem");
 			for (int i = 0; i < currLevelItems.Length; i++) {
-				GameObject gameObject = (GameObject)currLevelItems [i].gameObject;
-				ObjectPoolManager.Instance.Despawn ("level_item", gameObject);
+				ObjectPoolManager.Instance.Despawn (LevelItem.Type, currLevelItems [i]);
 			}
 		} catch {
 			Debug.Log ("Error clean level items");
@@ -105,9 +103,9 @@ public class LevelGenerator : MonoBehaviour
 				// Pieces 0 to 10 get HideAll's fixed spikes and pieces 11 to 29 get random ones.
 				// Thirty pieces span z -12 to 75.
 				if (i > 10)
-					ObjectPoolManager.Instance.Spawn ("level_item", currLevelItemPos).SendMessage ("Init");
+					ObjectPoolManager.Instance.Spawn (LevelItem.Type, currLevelItemPos).SendMessage ("Init");
 				else
-					ObjectPoolManager.Instance.Spawn ("level_item", currLevelItemPos).SendMessage ("HideAll");
+					ObjectPoolManager.Instance.Spawn (LevelItem.Type, currLevelItemPos).SendMessage ("HideAll");
 				prevLevelItemPos.Set (currLevelItemPos.x, currLevelItemPos.y, currLevelItemPos.z);
 			}
 		} catch {
@@ -118,7 +116,7 @@ public class LevelGenerator : MonoBehaviour
 
 	private GameObject getLevelItem()
 	{
-		return (GameObject)levelItems [0];
+		return levelItems [0];
 
 	}
 }
