@@ -84,7 +84,7 @@ public class BonusPanel : MonoBehaviour
             if (!System.DateTime.TryParse(bonus.endTime, out countdownTime)) { countdownTime = System.DateTime.Now.AddHours(24); }
             isCountdownBonus = true;
         }
-        else if(bonus.type == 1)
+        else if(bonus.type == GameData.BONUS_FREE)
         {
             powerup1.SetActive(true);
             powerup2.SetActive(true);

@@ -181,12 +181,11 @@ public class GameData {
 
 		// Local time is stored with ToString and read back with TryParse, so the stored format
 		// follows the device culture.
-		DateTime time = System.DateTime.Now;
 		// Each bonus window lasts 8 hours.
-		DateTime nextTime = time.AddHours (8);
+		DateTime nextTime = DateTime.Now.AddHours (8);
 		PlayerPrefs.SetString("bonus_end_time", nextTime.ToString());
 
-		int type = 1;
+		int type = BONUS_FREE;
 		// The int overload excludes 30, so each amount is between 10 and 29.
 		int p1 = UnityEngine.Random.Range (10, 30);
 		int p2 = UnityEngine.Random.Range (10, 30);
@@ -224,10 +223,9 @@ public class GameData {
 		// a real bonus is created by a later call once those 12 s have passed.
 		if (PlayerPrefs.HasKey ("bonus_end_time") == false) {
 
-			DateTime time = System.DateTime.Now;
-			DateTime nextTime = time.AddSeconds (12);
+			DateTime nextTime = DateTime.Now.AddSeconds (12);
 			PlayerPrefs.SetString("bonus_end_time", nextTime.ToString());
-			PlayerPrefs.SetInt("bonus_type", 0);
+			PlayerPrefs.SetInt("bonus_type", BONUS_NONE);
 			PlayerPrefs.SetInt("bonus_powerup1", 0);
 			PlayerPrefs.SetInt("bonus_powerup2", 0);
 			PlayerPrefs.SetInt("bonus_powerup3", 0);
@@ -244,10 +242,10 @@ public class GameData {
 				DateTime savedTime;
 				if (DateTime.TryParse (timeString, out savedTime)) {
 					
-					// Holds seconds, not hours; zero or less means the end time has been reached.
-					double hours = savedTime.Subtract (System.DateTime.Now).TotalSeconds;
+					// Zero or less means the end time has been reached.
+					double seconds = savedTime.Subtract (DateTime.Now).TotalSeconds;
 					
-					if (hours <= 0) {
+					if (seconds <= 0) {
 						ResetBonus ();
 						isNewBonus = true;
 					}
@@ -268,9 +266,9 @@ public class GameData {
 			DateTime savedTime;
 			if (DateTime.TryParse (timeString, out savedTime)) {
 				
-				double hours = savedTime.Subtract (System.DateTime.Now).TotalSeconds;
+				double seconds = savedTime.Subtract (DateTime.Now).TotalSeconds;
 				
-				if (hours > 0) {
+				if (seconds > 0) {
 					isRunning = true;
 				}
 			}
@@ -467,7 +465,7 @@ public class GameData {
 
 	public bool GetSoundOn() {
 
-		return soundOn == 1 ? true : false;
+		return soundOn == 1;
 	}
 
 	/// <summary>
