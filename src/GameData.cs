@@ -31,7 +31,7 @@ public class GameData {
 	public const int BONUS_FREE = 1;
 
 	public const string REMOVE_AD_ID = "remove_ad_flybo";
-	public const string LEADBOARD_ID = "lb_flybo";
+	public const string LEADERBOARD_ID = "lb_flybo";
 	public const string ANDROID_URL = "https://play.google.com/store/apps/details?id=com.example.game.flybo";
 	public const string IOS_URL = "https://itunes.apple.com/app/id000000000";
 	public const string ANDROID_GALVITO_URL = "https://play.google.com/store/apps/dev?id=0000000000000000000";

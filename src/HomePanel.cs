@@ -302,8 +302,8 @@ public class HomePanel : MonoBehaviour
 	{
 		if(SA_Singleton<UM_GameServiceManager>.Instance.ConnectionSate == UM_ConnectionState.CONNECTED) 
 		{
-			SA_Singleton<UM_GameServiceManager>.Instance.SubmitScore("lb_flybo", GameData.Instance.GetBestScore());
-			SA_Singleton<UM_GameServiceManager>.Instance.ShowLeaderBoardUI("lb_flybo");
+			SA_Singleton<UM_GameServiceManager>.Instance.SubmitScore(GameData.LEADERBOARD_ID, GameData.Instance.GetBestScore());
+			SA_Singleton<UM_GameServiceManager>.Instance.ShowLeaderBoardUI(GameData.LEADERBOARD_ID);
 		}
 		else
 		{
@@ -319,8 +319,8 @@ public class HomePanel : MonoBehaviour
 	{
 		UM_GameServiceManager.OnPlayerConnected -= OnPlayerConnected;
 		Debug.Log("Player Connected");
-		SA_Singleton<UM_GameServiceManager>.Instance.SubmitScore("lb_flybo", GameData.Instance.GetBestScore());
-		SA_Singleton<UM_GameServiceManager>.Instance.ShowLeaderBoardUI("lb_flybo");
+		SA_Singleton<UM_GameServiceManager>.Instance.SubmitScore(GameData.LEADERBOARD_ID, GameData.Instance.GetBestScore());
+		SA_Singleton<UM_GameServiceManager>.Instance.ShowLeaderBoardUI(GameData.LEADERBOARD_ID);
 	}
 	
 	void OnPlayerDisconnected() 
