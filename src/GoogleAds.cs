@@ -26,8 +26,8 @@ public class GoogleAds : MonoBehaviour {
 		// The banner loads hidden and appears only through screen events.
 		banner.ShowOnLoad = false;
 		
-		GoogleMobileAd.OnInterstitialLoaded += OnInterstisialsLoaded;
-		GoogleMobileAd.OnInterstitialOpened += OnInterstisialsOpen;
+		GoogleMobileAd.OnInterstitialLoaded += OnInterstitialLoaded;
+		GoogleMobileAd.OnInterstitialOpened += OnInterstitialOpened;
 		GoogleMobileAd.OnInterstitialClosed += OnInterstitialClosed;
 
 		// The flag is always false at this point, so one interstitial is requested at startup.
@@ -51,8 +51,8 @@ public class GoogleAds : MonoBehaviour {
 		if(banner == null)
 			return;
 
-		GoogleMobileAd.OnInterstitialLoaded -= OnInterstisialsLoaded;
-		GoogleMobileAd.OnInterstitialOpened -= OnInterstisialsOpen;
+		GoogleMobileAd.OnInterstitialLoaded -= OnInterstitialLoaded;
+		GoogleMobileAd.OnInterstitialOpened -= OnInterstitialOpened;
 		GoogleMobileAd.OnInterstitialClosed -= OnInterstitialClosed;
 
 		GameController.OnGameHome -= OnGameHome;
@@ -65,7 +65,7 @@ public class GoogleAds : MonoBehaviour {
 		GameController.OnGameResult -= OnGameResult;
 	}
 	
-	private void OnInterstisialsLoaded() {
+	private void OnInterstitialLoaded() {
 		isInterstitialLoaded = true;
 	}
 	
@@ -73,7 +73,7 @@ public class GoogleAds : MonoBehaviour {
 	/// Cleared on open so the ad that was just shown is not shown again; the next one is requested
 	/// on close.
 	/// </summary>
-	private void OnInterstisialsOpen() {
+	private void OnInterstitialOpened() {
 		isInterstitialLoaded = false;
 	}
 	
