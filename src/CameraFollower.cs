@@ -41,7 +41,7 @@ public class CameraFollower : MonoBehaviour {
 
 	private Quaternion rotation;
 
-	private float currTime2;
+	private float colorTime;
 
 	private bool changedColor1;
 	private bool changedColor2;
@@ -69,7 +69,7 @@ public class CameraFollower : MonoBehaviour {
 	{
 		LeanTween.cancel (gameObject);
 		GetComponent<Camera> ().backgroundColor = bgColor0;
-		currTime2 = 0;
+		colorTime = 0;
 		changedColor1 = false;
 		changedColor2 = false;
 		changedColor3 = false;
@@ -176,24 +176,24 @@ public class CameraFollower : MonoBehaviour {
 		} else
 			currTime += Time.deltaTime;
 
-		currTime2 += Time.deltaTime;
+		colorTime += Time.deltaTime;
 
 		// The else-if chain starts at most one colour tween per frame, at 50, 100, 200, 300 and
 		// 400 s. Each tween starts from the previous fixed colour, not from the current
 		// background.
-		if (currTime2 > 50 && !changedColor1) {
+		if (colorTime > 50 && !changedColor1) {
 			changedColor1 = true;
 			LeanTween.value (gameObject, updateColor, bgColor0, bgColor1, 0.6f).setEase (LeanTweenType.easeOutQuad);
-		} else if (currTime2 > 100 && !changedColor2) {
+		} else if (colorTime > 100 && !changedColor2) {
 			changedColor2 = true;
 			LeanTween.value (gameObject, updateColor, bgColor1, bgColor2, 0.6f).setEase (LeanTweenType.easeOutQuad); 
-		} else if (currTime2 > 200 && !changedColor3) {
+		} else if (colorTime > 200 && !changedColor3) {
 			changedColor3 = true;
 			LeanTween.value (gameObject, updateColor, bgColor2, bgColor3, 0.6f).setEase (LeanTweenType.easeOutQuad); 
-		} else if (currTime2 > 300 && !changedColor4) {
+		} else if (colorTime > 300 && !changedColor4) {
 			changedColor4 = true;
 			LeanTween.value (gameObject, updateColor, bgColor3, bgColor4, 0.6f).setEase (LeanTweenType.easeOutQuad); 
-		} else if (currTime2 > 400 && !changedColor5) {
+		} else if (colorTime > 400 && !changedColor5) {
 			changedColor5 = true;
 			LeanTween.value (gameObject, updateColor, bgColor4, bgColor5, 0.6f).setEase (LeanTweenType.easeOutQuad); 
 		}
