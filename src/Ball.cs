@@ -130,9 +130,7 @@ public class Ball : MonoBehaviour
 		// Powerup length is 3 s plus the level factor, e.g. factor 1 gives 4 s.
 		powerupDuration = 3 + timeLevelData.factor;
 
-		Vector3 tempPosition = new Vector3();
-		tempPosition.Set(0, 10, 0);
-		transform.position = tempPosition;
+		transform.position = new Vector3(0, 10, 0);
 
 		powerupState = PowerupState.NONE;
 		powerupTime = 0;
