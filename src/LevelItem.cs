@@ -37,7 +37,7 @@ public class LevelItem : MonoBehaviour {
 		GameController.OnGameOver -= OnGameOver;
 	}
 
-	private int temp;
+	private int roll;
 
 	/// <summary>
 	/// Called by name through SendMessage from LevelGenerator when spawned or recycled.
@@ -53,8 +53,8 @@ public class LevelItem : MonoBehaviour {
 
 		// There is a 1 in 8 chance of a powerup piece, which always carries topSpike1 and
 		// bottomSpike1.
-		temp = UnityEngine.Random.Range (0, 8);
-		if (temp == 0) {
+		roll = UnityEngine.Random.Range (0, 8);
+		if (roll == 0) {
 			powerup.SetActive (true);
 			topSpike1.SetActive (true);
 			bottomSpike1.SetActive (true);
@@ -62,15 +62,15 @@ public class LevelItem : MonoBehaviour {
 			return;
 		}
 
-		temp = UnityEngine.Random.Range (0, 10);
+		roll = UnityEngine.Random.Range (0, 10);
 		// Values 0 to 7 give spike1 and 8 to 9 give spike2, an 80/20 split in each row.
-		if (temp <= 7)
+		if (roll <= 7)
 			topSpike1.SetActive (true);
 		else
 			topSpike2.SetActive (true);
 
-		temp = UnityEngine.Random.Range (0, 10);
-		if (temp <= 7)
+		roll = UnityEngine.Random.Range (0, 10);
+		if (roll <= 7)
 			bottomSpike1.SetActive (true);
 		else
 			bottomSpike2.SetActive (true);
